@@ -9,6 +9,7 @@ namespace IWshRuntimeLibrary {
     [ComImport()]
     [DefaultMemberAttribute("FullName")]
     [GuidAttribute("F935DC23-1CF0-11D0-ADB9-00C04FD58A0B")]
+    [InterfaceTypeAttribute(ComInterfaceType.InterfaceIsIDispatch)]
     [TypeIdentifierAttribute()]
     public interface IWshShortcut {
         
