@@ -91,7 +91,6 @@ namespace LorvaRa
                 UpdateTitle("Extracting Syroria...");
                 progressBar.Value = 0;
                 await ExtractFilesAsync(binZipFilePath);
-                File.Delete(binZipFilePath);
             }
             catch (Exception ex)
             {
@@ -100,6 +99,7 @@ namespace LorvaRa
             finally
             {
                 wc.DownloadProgressChanged -= Wc_DownloadProgressChanged;
+                File.Delete(binZipFilePath);
             }
         }
 
@@ -135,6 +135,12 @@ namespace LorvaRa
                 {
                     UpdateTitle("Finalizing extraction...");
                 }
+            }
+
+            // Files left by an earlier, failed extraction would make ExtractToDirectory throw
+            if (Directory.Exists(installPath))
+            {
+                Directory.Delete(installPath, true);
             }
 
             ZipFile.ExtractToDirectory(zipFilePath, installPath);
